@@ -401,4 +401,26 @@ public class PlayerMotor : NetworkBehaviour {
             }
         }
     }
+
+    public bool NetworkshouldDisconnect {
+        get {
+            return shouldDisconnect;
+        }
+        [param: System.Runtime.InteropServices.In]
+        set {
+            // Dirty bit 2 is the second SyncVar, after health.
+            SetSyncVar(value, ref shouldDisconnect, 2u);
+        }
+    }
+
+    public string Networkusername {
+        get {
+            return username;
+        }
+        [param: System.Runtime.InteropServices.In]
+        set {
+            // Dirty bit 4 is the third SyncVar.
+            SetSyncVar(value, ref username, 4u);
+        }
+    }
 }
