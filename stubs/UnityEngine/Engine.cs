@@ -200,7 +200,7 @@ namespace UnityEngine
                 if (c is Behaviour) Refresh((Behaviour)c);
             foreach (Transform child in go.transform.children.ToArray()) Sleep(child.gameObject);
             foreach (Coroutine c in coroutines)
-                if (c.owner.gameObject != null && !c.owner.gameObject.activeInHierarchy) c.done = true;
+                if ((object)c.owner.gameObject != null && !c.owner.gameObject.activeInHierarchy) c.done = true;
         }
 
         internal static void DestroyNow(Object o)
