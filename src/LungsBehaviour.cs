@@ -123,6 +123,8 @@ public class LungsBehaviour : MonoBehaviour
         // Clears runVid on the carried-over didWin object before the Heart scene loads, so that
         // scene can read the flag.
         didWin.GetComponent<didWin>().runVid = false;      
+        // The menu button shows only while paused, so time runs again before the menu loads.
+        Time.timeScale = 1;
         SceneManager.LoadScene("Heart");
     }
 

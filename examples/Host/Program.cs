@@ -134,7 +134,7 @@ public static class Program
         foreach (Canvas canvas in Resources.FindObjectsOfTypeAll<Canvas>())
             if (canvas.isActiveAndEnabled) s.Append("canvas " + canvas.name + "\n");
         foreach (Text text in Resources.FindObjectsOfTypeAll<Text>())
-            if (text.isActiveAndEnabled && text.text.Length > 0 && Visible(text.transform)) s.Append("text " + text.name + ": " + text.text + "\n");
+            if (text.isActiveAndEnabled && !string.IsNullOrEmpty(text.text) && Visible(text.transform)) s.Append("text " + text.name + ": " + text.text + "\n");
         foreach (string drawn in GUI.drawn) s.Append("gui " + drawn + "\n");
         return s.ToString();
     }

@@ -86,13 +86,17 @@ namespace UnityEngine
                     b.started = true;
                     Call(b, "Start");
                 }
-            fixedTime += Time.deltaTime;
+            // Inside FixedUpdate, deltaTime is the fixed step, as in Unity.
+            float frameTime = Time.deltaTime;
+            fixedTime += frameTime;
             while (fixedTime >= Time.fixedDeltaTime)
             {
                 fixedTime -= Time.fixedDeltaTime;
+                Time.deltaTime = Time.fixedDeltaTime;
                 Each("FixedUpdate");
                 Physics.Step();
             }
+            Time.deltaTime = frameTime;
             Each("Update");
             NavMeshAgent.Walk();
             foreach (Coroutine c in coroutines.ToArray())
@@ -250,6 +254,7 @@ namespace UnityEngine
         {
             GameObject go = new GameObject(parent == null ? source.name + "(Clone)" : source.name);
             go.tag = source.tag;
+            go.layer = source.layer;
             go.activeSelf0 = source.activeSelf0;
             map[source] = go;
             map[source.transform] = go.transform;

@@ -65,6 +65,9 @@ namespace UnityEngine
         internal bool activeSelf0 = true, keep, asset;
         public string tag = "Untagged";
 
+        /// <summary>Layer 2, Ignore Raycast, is passed over by raycasts.</summary>
+        public int layer;
+
         public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {

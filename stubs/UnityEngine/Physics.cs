@@ -252,6 +252,7 @@ namespace UnityEngine
             float best = maxDistance;
             foreach (Collider c in Colliders())
             {
+                if (c.gameObject.layer == 2) continue;
                 float t = c.Hit(origin, dir);
                 if (t < 0f || t > best) continue;
                 best = t;
