@@ -100,8 +100,10 @@ public class Killfeed : NetworkBehaviour {
         k.weapon = weapon;
         k.victim = victim;
 
-        // Entries are appended in arrival order, so the oldest is at index 0.
+        // Entries are appended in arrival order, so the oldest is at index 0, and each leaves
+        // after rmLineTime.
         killFeedInfo.Add(k);
+        Invoke("RemoveLine", rmLineTime);
     }
 
     #region Unity

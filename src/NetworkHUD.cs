@@ -71,19 +71,24 @@ public class NetworkHUD : NetworkBehaviour
             yield return null;
         }
 
-        // Any mode other than "Create" skips restarting the matchmaker but still creates a match
-        // and starts a host below.
+        // Tells OnRequestPrefab which username field to send.
+        manager.GetComponent<NetManagerCustom>().gameMode = mode;
+
         if (mode == "Create")
             manager.StartMatchMaker();
 
-        // Match size 3 and advertised; password, addresses, elo and domain are left empty or zero.
-        manager.matchMaker.CreateMatch(matchName.text, 3, true, string.Empty, string.Empty, string.Empty, 0, 0, 
-            manager.OnMatchCreate);
+        if (mode == "Join") // join the match chosen in JoinGame; OnMatchJoined starts the client
+            manager.matchMaker.JoinMatch(manager.matches[index].networkId, string.Empty, string.Empty, string.Empty, 0, 0,
+                manager.OnMatchJoined);
+        else // match size 3 and advertised; password, addresses, elo and domain are left empty or zero
+            manager.matchMaker.CreateMatch(matchName.text, 3, true, string.Empty, string.Empty, string.Empty, 0, 0, 
+                manager.OnMatchCreate);
 
         spawnMenu.enabled = false;
         gameMenu.enabled = true;
         
-        NetworkManager.singleton.StartHost(); // start local host
+        if (mode != "Join")
+            NetworkManager.singleton.StartHost(); // start local host
     }
 
     /// <summary>
@@ -191,8 +196,7 @@ public class NetworkHUD : NetworkBehaviour
             GameObject[] immuneChildren = GameObject.FindGameObjectsWithTag("Immunity");       
             GameObject[] pathogChildren = GameObject.FindGameObjectsWithTag("Pathogen");
 
-            // Removing items while indexing forward skips the element that moves into the removed
-            // slot.
+            // i-- rechecks the index after a removal, as the element after it moved into the slot.
             for (int i = 0; i < immuneChildren.Length; i++) // removes (non-player) AI children from list
             {
                 if (immuneChildren[i].GetComponent<PrioritiesAI>() != null)
@@ -200,6 +204,7 @@ public class NetworkHUD : NetworkBehaviour
                     List<GameObject> n = new List<GameObject>(immuneChildren);
                     n.Remove(immuneChildren[i]);
                     immuneChildren = n.ToArray();
+                    i--;
                 }
             }
             for (int i = 0; i < pathogChildren.Length; i++)
@@ -209,6 +214,7 @@ public class NetworkHUD : NetworkBehaviour
                     List<GameObject> n = new List<GameObject>(pathogChildren);
                     n.Remove(pathogChildren[i]);
                     pathogChildren = n.ToArray();
+                    i--;
                 }
             }
 

@@ -243,7 +243,7 @@ namespace UnityEngine
             return Raycast(origin, direction, out hitInfo, Mathf.Infinity);
         }
 
-        /// <summary>The nearest enabled collider of an active object within the distance.</summary>
+        /// <summary>The nearest enabled collider of an active object within the distance; the first made wins a tie.</summary>
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
         {
             hitInfo = new RaycastHit();
@@ -254,7 +254,7 @@ namespace UnityEngine
             {
                 if (c.gameObject.layer == 2) continue;
                 float t = c.Hit(origin, dir);
-                if (t < 0f || t > best) continue;
+                if (t < 0f || t > best || (t == best && hitInfo.collider != null)) continue;
                 best = t;
                 hitInfo = new RaycastHit { collider = c, distance = t, point = origin + dir * t };
             }
