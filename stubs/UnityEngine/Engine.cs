@@ -424,7 +424,7 @@ namespace UnityEngine
         public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
 
         /// <summary>Both bounds are included.</summary>
-        public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
+        public static float Range(float min, float max) { return min + rng.Next(0, (1 << 24) + 1) / (float)(1 << 24) * (max - min); }
     }
 }
 

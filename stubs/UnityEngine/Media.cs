@@ -66,7 +66,6 @@ namespace UnityEngine
         }
 
         public void Pause() { clock.Pause(); }
-        public void Stop() { clock = new Clock(); }
     }
 
     public class AudioSource : Behaviour

@@ -153,7 +153,6 @@ namespace UnityEngine.Networking
     {
         public int connectionId;
         internal NetworkClient client;
-        internal GameObject player;
 
         /// <summary>Writes the message and hands it, read back, to the handler its id names.</summary>
         internal bool Deliver(Dictionary<short, NetworkMessageDelegate> handlers, short msgType, MessageBase msg)
@@ -218,7 +217,6 @@ namespace UnityEngine.Networking
         /// <summary>Connection 0 is the host's own client, whose player is the local one.</summary>
         internal static void AddPlayerForConnection(NetworkConnection conn, GameObject player, short playerControllerId)
         {
-            conn.player = player;
             foreach (NetworkBehaviour b in Behaviours(player)) b.isLocalPlayer = conn.connectionId == 0;
             Spawn(player);
         }

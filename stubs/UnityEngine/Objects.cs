@@ -36,12 +36,11 @@ namespace UnityEngine
 
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
-            GameObject source = original as GameObject ?? ((Component)original).gameObject;
-            GameObject clone = Engine.Clone(source);
+            GameObject clone = Engine.Clone((GameObject)original);
             clone.transform.position = position;
             clone.transform.rotation = rotation;
             Engine.Awaken(clone);
-            return original is GameObject ? clone : (Object)clone.GetComponent(original.GetType());
+            return clone;
         }
 
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
@@ -68,7 +67,6 @@ namespace UnityEngine
         /// <summary>Layer 2, Ignore Raycast, is passed over by raycasts.</summary>
         public int layer;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             this.name = name;

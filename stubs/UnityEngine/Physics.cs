@@ -26,8 +26,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
-        public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
     }
 
     /// <summary>A collider is a sphere or an axis-aligned box in world space.</summary>
@@ -256,7 +254,7 @@ namespace UnityEngine
                 float t = c.Hit(origin, dir);
                 if (t < 0f || t > best || (t == best && hitInfo.collider != null)) continue;
                 best = t;
-                hitInfo = new RaycastHit { collider = c, distance = t, point = origin + dir * t };
+                hitInfo = new RaycastHit { collider = c };
             }
             return hitInfo.collider != null;
         }
