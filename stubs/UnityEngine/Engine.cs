@@ -80,7 +80,7 @@ namespace UnityEngine
             realTime += 1f / 60f;
             Time.deltaTime = Time.timeScale / 60f;
             Time.time += Time.deltaTime;
-            foreach (MonoBehaviour b in Behaviours())
+            foreach (MonoBehaviour b in Resources.FindObjectsOfTypeAll<MonoBehaviour>())
                 if (!b.started && b.isActiveAndEnabled && !b.destroyed)
                 {
                     b.started = true;
@@ -120,25 +120,16 @@ namespace UnityEngine
             Input.down.Clear();
         }
 
-        static List<MonoBehaviour> Behaviours()
-        {
-            List<MonoBehaviour> list = new List<MonoBehaviour>();
-            foreach (GameObject go in objects.ToArray())
-                foreach (Component c in go.components)
-                    if (c is MonoBehaviour) list.Add((MonoBehaviour)c);
-            return list;
-        }
-
         static void Each(string message)
         {
-            foreach (MonoBehaviour b in Behaviours())
+            foreach (MonoBehaviour b in Resources.FindObjectsOfTypeAll<MonoBehaviour>())
                 if (b.started && b.isActiveAndEnabled && !b.destroyed) Call(b, message);
         }
 
         /// <summary>Sends a message to every live script, as Unity's SendMessage-style callbacks.</summary>
         internal static void Broadcast(string message, object arg)
         {
-            foreach (MonoBehaviour b in Behaviours())
+            foreach (MonoBehaviour b in Resources.FindObjectsOfTypeAll<MonoBehaviour>())
                 if (b.isActiveAndEnabled && !b.destroyed) Call(b, message, arg);
         }
 
@@ -200,11 +191,16 @@ namespace UnityEngine
         /// <summary>OnDisable for an object that went inactive, and its children; their coroutines stop.</summary>
         internal static void Sleep(GameObject go)
         {
-            foreach (Component c in go.components.ToArray())
-                if (c is Behaviour) Refresh((Behaviour)c);
-            foreach (Transform child in go.transform.children.ToArray()) Sleep(child.gameObject);
+            Disable(go);
             foreach (Coroutine c in coroutines)
                 if ((object)c.owner.gameObject != null && !c.owner.gameObject.activeInHierarchy) c.done = true;
+        }
+
+        static void Disable(GameObject go)
+        {
+            foreach (Component c in go.components.ToArray())
+                if (c is Behaviour) Refresh((Behaviour)c);
+            foreach (Transform child in go.transform.children.ToArray()) Disable(child.gameObject);
         }
 
         internal static void DestroyNow(Object o)
@@ -225,8 +221,7 @@ namespace UnityEngine
             component.destroyed = true;
             if (component is Behaviour) Refresh((Behaviour)component);
             component.gameObject.components.Remove(component);
-            foreach (Coroutine c in coroutines)
-                if (c.owner == (object)component) c.done = true;
+            if (component is MonoBehaviour) ((MonoBehaviour)component).StopAllCoroutines();
         }
 
         /// <summary>

@@ -229,13 +229,16 @@ namespace UnityEngine.Networking
                 Debug.Log("SpawnObject for " + obj.name + ", NetworkServer is not active. Cannot spawn objects without an active server.");
                 return;
             }
-            foreach (NetworkBehaviour b in Behaviours(obj))
-                foreach (NetworkConnection conn in connections.FindAll(c => c.connectionId != 0))
-                {
-                    NetworkWriter writer = new NetworkWriter();
-                    b.OnSerialize(writer, true);
-                    b.OnDeserialize(new NetworkReader(writer.ToArray()), true);
-                }
+            foreach (NetworkBehaviour b in Behaviours(obj)) Replicate(b, true);
+        }
+
+        /// <summary>Writes the behaviour's state once and has each remote client read it back.</summary>
+        static void Replicate(NetworkBehaviour b, bool initialState)
+        {
+            NetworkWriter writer = new NetworkWriter();
+            if (!b.OnSerialize(writer, initialState)) return;
+            foreach (NetworkConnection conn in connections.FindAll(c => c.connectionId != 0))
+                b.OnDeserialize(new NetworkReader(writer.ToArray()), initialState);
         }
 
         static List<NetworkBehaviour> Behaviours(GameObject go)
@@ -254,10 +257,7 @@ namespace UnityEngine.Networking
             foreach (NetworkBehaviour b in Resources.FindObjectsOfTypeAll<NetworkBehaviour>())
             {
                 if (b.syncVarDirtyBits == 0 || !b.gameObject.activeInHierarchy) continue;
-                NetworkWriter writer = new NetworkWriter();
-                if (b.OnSerialize(writer, false))
-                    foreach (NetworkConnection conn in connections.FindAll(c => c.connectionId != 0))
-                        b.OnDeserialize(new NetworkReader(writer.ToArray()), false);
+                Replicate(b, false);
                 b.syncVarDirtyBits = 0;
             }
         }
