@@ -64,12 +64,11 @@ public class NetworkHUD : NetworkBehaviour
     /// </summary>
     private IEnumerator PickPrefab(string mode)
     {
-        // spawnClicked is never reset here, so later calls skip the wait once a prefab has been
-        // picked.
         while (!spawnClicked) // wait until clicked on character prefab
         {
             yield return null;
         }
+        spawnClicked = false; // the next create or join waits for its own pick
 
         // Tells OnRequestPrefab which username field to send.
         manager.GetComponent<NetManagerCustom>().gameMode = mode;

@@ -357,6 +357,12 @@ public class OnlineTests
         Assert.True(Cursor.visible && Cursor.lockState == CursorLockMode.None);
         Assert.NotNull(GameObject.Find("Main Camera"));
         Assert.Contains("No matches open", Run(ListMatches));
+
+        log = Run("click NetworkManager GoToPlay", "click NetworkManager GoToCreate", "set Match Name Second", "click NetworkManager CreateGame", "wait 0.1", "show");
+        Assert.Contains("canvas Spawn Menu", log);
+        Assert.Empty(GameObject.FindGameObjectsWithTag("Immunity").Concat(GameObject.FindGameObjectsWithTag("Pathogen")));
+        Run("click NetworkManager NetworkHUD.SpawnClicked 2", "wait 0.1");
+        Assert.True(Find<PlayerMotor>("Macrophage(Clone)").isLocalPlayer);
     }
 
     [Fact]
