@@ -122,8 +122,8 @@ public class GameManager : NetworkBehaviour {
             gameStarted = false;
         }
 
-        // If you're losing, cardiac arrest!
-        if (obj1.health <= 25.0f && obj2.health <= 50.0f && obj3.health <= 25.0f && cardiacArrest == false){
+        // If you're losing while the round runs, cardiac arrest!
+        if (gameStarted && obj1.health <= 25.0f && obj2.health <= 50.0f && obj3.health <= 25.0f && cardiacArrest == false){
             caTime = 15.0f;
             cardiacArrest = true;
         }

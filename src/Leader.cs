@@ -141,8 +141,8 @@ public class Leader : MonoBehaviour
             }
         }
 
-        // After time runs out this branch runs every frame. Points keep accruing, so the winner
-        // text and immWin can still change.
+        // After time runs out this branch runs every frame. Points no longer accrue, so the
+        // winner text and immWin stay as they were when time ran out.
         if (timeLeft <= 0)
         {
             if (endPhase)
@@ -187,6 +187,11 @@ public class Leader : MonoBehaviour
         //Finds the difference and adds it to the score
         foreach (GameObject obj in objectives)
         {
+            // Points accrue only while the match clock runs, not during the narration or after it.
+            if (!countdown || timeLeft <= 0)
+            {
+                break;
+            }
             int h = (int)obj.GetComponent<SingleplayerObjective>().health;
             int mH = (int)obj.GetComponent<SingleplayerObjective>().maxHealth;
             // Integer halving: a maxHealth of 101 gives 50, and health exactly at half scores for

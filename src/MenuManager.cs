@@ -146,13 +146,14 @@ public class MenuManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Disables a fixed list of canvases rather than curMenu, so joinMenu, createMenu, singleplayer
-    /// and the spawn menu stay enabled if it is reached from them.
+    /// Disables curMenu and a fixed list of canvases, so the main menu shows alone from any of
+    /// them.
     /// </summary>
     public void GoToMain()
     {
         print("Go TO Main");
         // Back button from all other canvases
+        curMenu.enabled = false;
         mainMenu.enabled = true;
         creditsMenu.enabled = false;
         playMenu.enabled = false;

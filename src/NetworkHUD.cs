@@ -162,8 +162,8 @@ public class NetworkHUD : NetworkBehaviour
 
     public void JoinGame()
     {
-        // Matches are found by name only, so if several matches share the chosen name, each starts
-        // its own PickPrefab.
+        // Matches are found by name only, so if several matches share the chosen name, the first
+        // of them is joined.
         for (int i = 0; i < manager.matches.Count; i++)
         {
             if (manager.matches[i].name == joinList.captionText.text) // if option chosen is equal to some open match
@@ -175,6 +175,7 @@ public class NetworkHUD : NetworkBehaviour
                 spawnMenu.enabled = true;
 
                 StartCoroutine(PickPrefab("Join"));                
+                break;
             }
         }
     }

@@ -206,7 +206,7 @@ public class PlayerMotor : NetworkBehaviour {
             if (target.GetComponent<PlayerMotor>().health < 1) {
                 // Clients must ask the server to respawn the target. The server can broadcast the
                 // respawn directly.
-                if (!Network.isServer) {
+                if (!isServer) {
                     Cmd_Respawn(target, 5f);
                 } else {
                     Rpc_Respawn(target, 5f);
@@ -238,7 +238,7 @@ public class PlayerMotor : NetworkBehaviour {
     }
 
     void Respawn(GameObject target, float duration) {
-        if (!Network.isServer) {
+        if (!isServer) {
             GameObject.Find("GameManager").GetComponent<Killfeed>().CmdServer_SendKillFeed(username, string.Empty, target.GetComponent<PlayerMotor>().username);
         } else {
             GameObject.Find("GameManager").GetComponent<Killfeed>().RpcClient_SendKillFeed(username, string.Empty, target.GetComponent<PlayerMotor>().username);
@@ -328,7 +328,7 @@ public class PlayerMotor : NetworkBehaviour {
         
         // The antibody is a local visual on each client. The server broadcasts it directly, and
         // clients route it through a command.
-        if (Network.isServer) {
+        if (isServer) {
             Rpc_SpawnAntibody();
         } else {
             Cmd_SpawnAntibody();

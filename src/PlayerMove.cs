@@ -47,6 +47,14 @@ public class PlayerMove : MonoBehaviour {
         mouseSensitivity = PlayerPrefs.GetFloat ("Sensitivity", 3f);
     }
 
+    void Update () {
+        // GetButtonDown holds for one frame, so it is read here and not in FixedUpdate, which can
+        // run no or several times in a frame.
+        if (canMove == true && Input.GetButtonDown("Fire1") == true && canShoot == true) {
+            Shoot ();
+        }
+    }
+
     void FixedUpdate  () {
         /* Zoom for EGG */
         if (compDone == true) {
@@ -60,8 +68,8 @@ public class PlayerMove : MonoBehaviour {
         }
 
 
-        // Everything below, including shooting, interaction and the health readout, is skipped
-        // while canMove is false, so dialogue coroutines freeze the player until they set it back.
+        // Everything below, including interaction and the health readout, is skipped while
+        // canMove is false, so dialogue coroutines freeze the player until they set it back.
         if (canMove == true) {
             /* Rotation and movement */
             //Player rotation
@@ -93,11 +101,6 @@ public class PlayerMove : MonoBehaviour {
 
             /* Raycast */
             Ray ray = new Ray(Camera.main.transform.position, Camera.main.transform.forward);
-            // GetButtonDown is read inside FixedUpdate, so a click that lands between physics
-            // steps can be missed or seen on more than one step.
-            if (Input.GetButtonDown("Fire1") == true && canShoot == true) {
-                Shoot ();
-            }
 
             RaycastHit hit;
             // Interaction only triggers within 2 units; the 100 unit rays in ShowHealth and Shoot

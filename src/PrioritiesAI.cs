@@ -150,11 +150,11 @@ public class PrioritiesAI : NetworkBehaviour {
 
 		// constantly have to check for a new target, while also checking direction / angle
 		enemies = GameObject.FindGameObjectsWithTag (enemyTag);
-		// canSee is resized to the enemies array every frame, while seeTime is sized only once, so
-		// it gets out of step when the enemy count changes.
+		// canSee is resized to the enemies array every frame, and seeTime whenever the enemy
+		// count changes, so the two stay in step.
 		canSee = new bool [enemies.Length];
 		//create the amount of seetime based on how many canSee is
-		if (seeDef == false) {
+		if (seeDef == false || seeTime.Length != enemies.Length) {
 			seeTime = new float [enemies.Length];
 			seeDef = true;
 		}
@@ -232,7 +232,7 @@ public class PrioritiesAI : NetworkBehaviour {
 				}
 			}
 			for(int i = 0; i < objectives.Length; i++){
-				if (Vector3.Distance(transform.position, objectives[i].transform.position) < Vector3.Distance(transform.position, lastObj.transform.position) && objectives[i].GetComponent<ObjectiveBehavior>().health < objectives[i].GetComponent<ObjectiveBehavior>().maxHealth) {
+				if (lastObj != null && Vector3.Distance(transform.position, objectives[i].transform.position) < Vector3.Distance(transform.position, lastObj.transform.position) && objectives[i].GetComponent<ObjectiveBehavior>().health < objectives[i].GetComponent<ObjectiveBehavior>().maxHealth) {
 					closestObj = objectives[i];
 					lastObj = objectives[i];
 				}
@@ -343,8 +343,11 @@ public class PrioritiesAI : NetworkBehaviour {
 			}
 			break;
 		case 3:
-			// Move towards objective
+			// Move towards objective; with none to work yet, the unit waits
 			agent.Stop();
+			if (closestObj == null) {
+				break;
+			}
 			agent.destination = closestObj.transform.position;
 			// Outside 15 units, or before a path distance is known, the unit walks on; within
 			// range it stops and acts on the objective every 0.25 s.
@@ -424,7 +427,7 @@ public class PrioritiesAI : NetworkBehaviour {
 		{
 			// Clients ask the server to respawn through the Command; the server sends the Rpc to
 			// the clients.
-			if (!Network.isServer)
+			if (!isServer)
 			{
 				target.GetComponent<PlayerMotor>().Cmd_Respawn(target, 5f);
 			}

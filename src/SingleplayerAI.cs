@@ -132,10 +132,10 @@ public class SingleplayerAI : MonoBehaviour {
 				looking = false;
 			}
 			enemies = GameObject.FindGameObjectsWithTag(enemyTag);
-			// canSee is rebuilt at the enemy count each frame, but seeTime keeps the size from the
-			// first frame, so their indexes match only while the enemy count is unchanged.
+			// canSee is rebuilt at the enemy count each frame, and seeTime again whenever that
+			// count changes, so their indexes match.
 			canSee = new bool[enemies.Length];
-			if (!seeDef)
+			if (!seeDef || seeTime.Length != enemies.Length)
 			{
 				seeTime = new float[enemies.Length];
 				seeDef = true;
@@ -208,7 +208,7 @@ public class SingleplayerAI : MonoBehaviour {
 
                 } else {
                     // Immunity bots look for damaged objectives to repair; with none damaged,
-                    // lastObj keeps its previous value and may be null.
+                    // lastObj keeps its previous value and may be null, and then the bot waits.
                     for (int i = 0; i < objectives.Length; i++) {
                         if (objectives[i].gameObject.GetComponent<SingleplayerObjective>().health < objectives[i].gameObject.GetComponent<SingleplayerObjective>().maxHealth) {
                             Debug.Log("wassup glip glops");
@@ -218,7 +218,7 @@ public class SingleplayerAI : MonoBehaviour {
                         }
                     }
                         for (int i = 0; i < objectives.Length; i++) {
-                            if (Vector3.Distance(transform.position, objectives[i].transform.position) < Vector3.Distance(transform.position, lastObj.transform.position) && objectives[i].GetComponent<SingleplayerObjective>().health < objectives[i].GetComponent<SingleplayerObjective>().maxHealth) {
+                            if (lastObj != null && Vector3.Distance(transform.position, objectives[i].transform.position) < Vector3.Distance(transform.position, lastObj.transform.position) && objectives[i].GetComponent<SingleplayerObjective>().health < objectives[i].GetComponent<SingleplayerObjective>().maxHealth) {
                                 closestObj = objectives[i];
                                 lastObj = objectives[i];
                             }
@@ -315,6 +315,9 @@ public class SingleplayerAI : MonoBehaviour {
 					case 3: // get objectives
 
 						agent.Stop();
+                        if (closestObj == null) {
+                            break;
+                        }
                         agent.destination = closestObj.transform.position;
                         // A remainingDistance of 0 or less is read as "no path computed yet", so
                         // the bot keeps moving instead of acting.
@@ -369,6 +372,12 @@ public class SingleplayerAI : MonoBehaviour {
 		IEnumerator DealDamage(GameObject target, float amount)
 		{
 			target.GetComponent<PlayerMove> ().health -= amount;
+			// The target's own material is kept as its team's, to be put back after the flash.
+			if (target.tag == "Immunity") {
+				immunityMaterial = new Material(target.GetComponent<Renderer> ().material);
+			} else {
+				pathogenMaterial = new Material(target.GetComponent<Renderer> ().material);
+			}
 			target.GetComponent<Renderer> ().material.color = Color.red;
 			yield return new WaitForSeconds (0.25f);
 			if (target.tag == "Immunity") {

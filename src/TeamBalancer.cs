@@ -72,6 +72,8 @@ public class TeamBalancer : NetworkBehaviour
 				// Fills each team up to 4; a zero or negative quantity spawns nothing.
 				Cmd_SpawnAI ("Immunity", (4 - immunes.Length));
 				Cmd_SpawnAI ("Pathogen", (4 - pathogens.Length));
+				// The round has begun; a win clears gameStarted again, which must not start another.
+				enabled = false;
 			}
             else
             {
@@ -83,9 +85,13 @@ public class TeamBalancer : NetworkBehaviour
 		}
     }
     /// <summary>
-    /// Every bot of one call shares a single class and spawn point chosen at random.
+    /// Every bot of one call shares a single class and spawn point chosen at random. Only the
+    /// server spawns them; clients get them through NetworkServer.Spawn.
     /// </summary>
     void Cmd_SpawnAI(string type, int quantity) {
+        if (!isServer) {
+            return;
+        }
 		Transform selectPoint;
 		if (type == "Immunity") {
             classAI = immunityClasses[Random.Range(0, immunityClasses.Length)];

@@ -273,6 +273,7 @@ namespace UnityEngine.Networking
     public class NetworkBehaviour : MonoBehaviour
     {
         public bool isLocalPlayer { get; internal set; }
+        public bool isServer { get { return NetworkServer.active; } }
         public uint syncVarDirtyBits { get; internal set; }
 
         protected void SetSyncVar<T>(T value, ref T fieldValue, uint dirtyBit)

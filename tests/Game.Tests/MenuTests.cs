@@ -69,18 +69,18 @@ public class MenuTests
         string[][] steps =
         {
             new[] { "GoToPlay", "Play Menu" }, new[] { "GoToJoin", "Join Menu" }, new[] { "GoToCreate", "Create Menu" },
-            new[] { "goToSing", "Singleplayer Menu" }, new[] { "goToTut0", "Tutorial 0" }, new[] { "goToTut1", "Tutorial 1" },
+            new[] { "GoToMain", "Main Menu" }, new[] { "goToSing", "Singleplayer Menu" }, new[] { "goToTut0", "Tutorial 0" }, new[] { "goToTut1", "Tutorial 1" },
             new[] { "goToTut2", "Tutorial 2" }, new[] { "GoToMain", "Main Menu" }, new[] { "GoToCredits", "Credits Menu" },
         };
         foreach (string[] step in steps)
         {
             string shown = Run("click NetworkManager " + step[0], "wait 0.05", "show");
             Assert.Contains("canvas " + step[1], shown);
+            Assert.Equal(2, shown.Split("canvas ").Length);
             Assert.Equal(step[1], menu.curMenu.name);
             Assert.True(menu.inMenu);
         }
         Assert.True(GameObject.Find("GameManager").activeSelf);
-        Assert.Equal(2, Run("show").Split("canvas ").Length);
     }
 
     [Fact]

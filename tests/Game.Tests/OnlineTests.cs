@@ -161,6 +161,11 @@ public class OnlineTests
         StopBots();
         Find<GameManager>("GameManager").timer = 1.5f;
         Assert.Contains("text Timer: IMMUNES WIN!", Run("wait 0.6", "show"));
+
+        int cells = GameObject.FindGameObjectsWithTag("Pathogen").Length;
+        Find<ObjectiveBehavior>("Right Atrium").health = Find<ObjectiveBehavior>("Left Ventricle").health = Find<ObjectiveBehavior>("Right Ventricle").health = 0f;
+        Assert.Contains("text Timer: IMMUNES WIN!", Run("wait 0.2", "show"));
+        Assert.Equal(cells, GameObject.FindGameObjectsWithTag("Pathogen").Length);
     }
 
     [Fact]
@@ -253,6 +258,7 @@ public class OnlineTests
     public void BotsSeeEngageAndWorkTheirObjectiveAndRespawnAtTheirSide()
     {
         Round();
+        Assert.DoesNotContain("Exception", Run("wait 0.5"));
         StopBots();
         PrioritiesAI[] immune = Bots("Immunity"), pathogens = Bots("Pathogen");
         ObjectiveBehavior ventricle = Find<ObjectiveBehavior>("Left Ventricle");
@@ -269,6 +275,13 @@ public class OnlineTests
         Run("wait 1.2");
         Assert.Equal(2, immune[0].priority);
         Assert.True(pathogens[1].health < 100f);
+
+        Join("Cid", 4);
+        PlayerMotor cid = Find<PlayerMotor>("Virus(Clone)");
+        pathogens[1].transform.position = new Vector3(-40f, 5f, 10f);
+        PlaceInFront(cid.gameObject, immune[0].transform, 8f);
+        Assert.DoesNotContain("Exception", Run("wait 1.2"));
+        Assert.True(cid.health < cid.maxHealth);
 
         immune[0].enabled = false;
         ventricle.health = 200f;

@@ -144,32 +144,39 @@ public class SingleplayerTests
     }
 
     [Fact]
-    public void LeaderScoresObjectivesOffHalfOnlyAndNamesTheWinnerFromTheDifference()
+    public void LeaderScoresObjectivesOffHalfWhileTheClockRunsAndNamesTheWinnerFromTheDifference()
     {
-        Play("Lungs");
+        Play("Lungs", "wait 1");
         Leader leader = Find<Leader>("Level Manager");
+        Assert.Equal(0f, leader.imunPoints);
+
         SingleplayerObjective[] alveoli = Resources.FindObjectsOfTypeAll<SingleplayerObjective>();
         foreach (SingleplayerObjective o in alveoli) o.health = 50f;
-        Run("wait 1");
+        Run("press Space", "wait 1");
         Assert.Equal(0f, leader.pathPoints);
         Assert.Equal(0f, leader.imunPoints);
 
         alveoli[0].health = alveoli[1].health = 49f;
         alveoli[2].health = alveoli[3].health = 51f;
-        leader.timeLeft = 0f;
-        Assert.Contains("text Timer: TIE?", Run("wait 1", "show"));
+        Run("wait 1");
         Assert.True(leader.pathPoints > 0f);
+        leader.timeLeft = 0f;
+        Assert.Contains("text Timer: TIE?", Run("wait 0.1", "show"));
         Assert.False(Find<didWin>("didWin").immWin);
-
         foreach (SingleplayerObjective o in alveoli) o.health = 80f;
-        Assert.Contains("text Timer: IMMUNES WIN", Run("wait 0.5", "show"));
-        Assert.True(Find<didWin>("didWin").immWin);
-        Assert.True(leader.img.color.g > 0f && leader.img.color.r == 0f);
+        Assert.Contains("text Timer: TIE?", Run("wait 1", "show"));
 
-        foreach (SingleplayerObjective o in alveoli) o.health = 10f;
-        Assert.Contains("text Timer: PATHOGENS WIN", Run("wait 1", "show"));
-        Assert.False(Find<didWin>("didWin").immWin);
-        Assert.True(leader.img.color.r > 0f && leader.img.color.g == 0f);
+        foreach (bool immunes in new[] { true, false })
+        {
+            Play("Lungs", "wait 0.1", "press Space");
+            foreach (SingleplayerObjective o in Resources.FindObjectsOfTypeAll<SingleplayerObjective>()) o.health = immunes ? 80f : 10f;
+            Run("wait 0.5");
+            leader = Find<Leader>("Level Manager");
+            leader.timeLeft = 0f;
+            Assert.Contains(immunes ? "text Timer: IMMUNES WIN" : "text Timer: PATHOGENS WIN", Run("wait 0.1", "show"));
+            Assert.Equal(immunes, Find<didWin>("didWin").immWin);
+            Assert.True(immunes ? leader.img.color.g > 0f && leader.img.color.r == 0f : leader.img.color.r > 0f && leader.img.color.g == 0f);
+        }
     }
 
     [Fact]
@@ -179,9 +186,9 @@ public class SingleplayerTests
         GameObject bacterium = GameObject.Find("Bacterium 1");
         bacterium.transform.position = new Vector3(0f, 1f, -12f);
 
-        string shown = Run("wait 0.0167", "press Fire1", "wait 0.1", "show");
-        Assert.Equal(95f, bacterium.GetComponent<SingleplayerAI>().health);
-        Assert.Contains("text Health Info: Pathogen with 95 health", shown);
+        string shown = Run("press Fire1", "press Fire1", "press Fire1", "press Fire1", "press Fire1", "press Fire1", "wait 0.1", "show");
+        Assert.Equal(70f, bacterium.GetComponent<SingleplayerAI>().health);
+        Assert.Contains("text Health Info: Pathogen with 70 health", shown);
         Assert.NotNull(GameObject.Find("Antibody(Clone)"));
         Run("wait 0.2");
         Assert.True(bacterium.GetComponent<Rigidbody>().velocity.z > 0f);
@@ -199,19 +206,43 @@ public class SingleplayerTests
     [Fact]
     public void BotsPickTheirObjectiveAndEngageWhatTheySee()
     {
-        Play("Lungs", "wait 0.1", "press Space");
+        Play("Intestine", "wait 0.1", "press Space");
+        foreach (SingleplayerAI ai in Resources.FindObjectsOfTypeAll<SingleplayerAI>()) ai.enabled = ai.tag == "Immunity";
+        GameObject.Find("Immune Cell 1").transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+        Assert.DoesNotContain("Exception", Run("wait 1"));
+        Assert.Equal(3, Find<SingleplayerAI>("Immune Cell 1").priority);
+
+        Play("Lungs", "wait 0.1", "press Space", "wait 0.1");
         SingleplayerObjective[] alveoli = Resources.FindObjectsOfTypeAll<SingleplayerObjective>();
         foreach (SingleplayerObjective o in alveoli) o.health = 100f;
         alveoli[2].health = 0f;
         alveoli[3].health = 50f;
-        GameObject.Find("Bacterium 3").transform.position = GameObject.Find("Immune Cell 1").transform.position + new Vector3(0f, 0f, 6f);
-        Run("wait 0.5");
+        GameObject newcomer = (GameObject)Object.Instantiate(GameObject.Find("Bacterium 3"), GameObject.Find("Immune Cell 1").transform.position + new Vector3(0f, 0f, 6f), Quaternion.identity);
+        newcomer.GetComponent<SingleplayerAI>().enabled = false;
+        Assert.DoesNotContain("Exception", Run("wait 0.5"));
 
         Assert.Same(alveoli[2].gameObject, Find<SingleplayerAI>("Immune Cell 2").closestObj);
         Assert.Same(alveoli[3].gameObject, Find<SingleplayerAI>("Bacterium 2").closestObj);
         Assert.Equal(2, Find<SingleplayerAI>("Immune Cell 1").priority);
-        Run("wait 1");
-        Assert.True(Find<SingleplayerAI>("Bacterium 3").health < 100f);
+        Assert.DoesNotContain("Exception", Run("wait 1"));
+        Assert.True(newcomer.GetComponent<SingleplayerAI>().health < 100f);
+    }
+
+    [Fact]
+    public void ABotShootsThePlayerWhoFlashesRedThenGetsHisOwnColourBack()
+    {
+        GameObject player = LungsWithBotsStill();
+        Color own = player.GetComponent<Renderer>().material.color;
+        SingleplayerAI bacterium = Find<SingleplayerAI>("Bacterium 1");
+        bacterium.transform.position = new Vector3(0f, 1f, -28f);
+        bacterium.transform.rotation = Quaternion.identity;
+        bacterium.enabled = true;
+
+        Assert.DoesNotContain("Exception", Run("wait 1.5"));
+        Assert.True(player.GetComponent<PlayerMove>().health <= 90f);
+        bacterium.enabled = false;
+        Run("wait 0.3");
+        Assert.Equal(own, player.GetComponent<Renderer>().material.color);
     }
 
     [Fact]
