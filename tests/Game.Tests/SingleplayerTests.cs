@@ -298,7 +298,7 @@ public class SingleplayerTests
     {
         LungsWithBotsStill();
         GameObject.Find("Bacterium 1").transform.position = new Vector3(0f, 1f, -9f);
-        Run("wait 0.0167", "press Fire1");
+        Run("press Fire1");
         Transform antibody = GameObject.Find("Antibody(Clone)").transform;
         float z = antibody.position.z;
         Run("wait 0.2");
