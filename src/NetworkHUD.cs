@@ -301,6 +301,4 @@ public class NetworkHUD : NetworkBehaviour
 
         SceneManager.LoadScene("Office");
     }
-
-    private void UNetVersion(){}
 }

@@ -85,13 +85,10 @@ public class ObjectiveBehavior : NetworkBehaviour
         transform.localScale = scale;
     }
 
-    private void UNetVersion(){}
-
     public float Networkhealth {
             get {
                 return health;
             }
-            [param: System.Runtime.InteropServices.In]
             set {
                 // Dirty bit 1 matches the mask tested in OnSerialize and OnDeserialize.
                 SetSyncVar(value, ref health, 1u);

@@ -406,7 +406,6 @@ public class PlayerMotor : NetworkBehaviour {
         get {
             return shouldDisconnect;
         }
-        [param: System.Runtime.InteropServices.In]
         set {
             // Dirty bit 2 is the second SyncVar, after health.
             SetSyncVar(value, ref shouldDisconnect, 2u);
@@ -417,7 +416,6 @@ public class PlayerMotor : NetworkBehaviour {
         get {
             return username;
         }
-        [param: System.Runtime.InteropServices.In]
         set {
             // Dirty bit 4 is the third SyncVar.
             SetSyncVar(value, ref username, 4u);
