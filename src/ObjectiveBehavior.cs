@@ -102,21 +102,21 @@ public class ObjectiveBehavior : NetworkBehaviour
     public override bool OnSerialize (NetworkWriter writer, bool forceAll)
     {
         if (forceAll) {
-            writer.Write (this.health);
+            writer.Write (health);
             return true;
         }
-        bool flag = false;
-        if ((base.syncVarDirtyBits & 1u) != 0u) {
-            if (!flag) {
-                writer.WritePackedUInt32 (base.syncVarDirtyBits);
-                flag = true;
+        bool changed = false;
+        if ((syncVarDirtyBits & 1u) != 0u) {
+            if (!changed) {
+                writer.WritePackedUInt32 (syncVarDirtyBits);
+                changed = true;
             }
-            writer.Write (this.health);
+            writer.Write (health);
         }
-        if (!flag) {
-            writer.WritePackedUInt32 (base.syncVarDirtyBits);
+        if (!changed) {
+            writer.WritePackedUInt32 (syncVarDirtyBits);
         }
-        return flag;
+        return changed;
     }
 
     /// <summary>
@@ -125,12 +125,12 @@ public class ObjectiveBehavior : NetworkBehaviour
     public override void OnDeserialize (NetworkReader reader, bool initialState)
     {
         if (initialState) {
-            this.health = reader.ReadSingle ();
+            health = reader.ReadSingle ();
             return;
         }
-        int num = (int)reader.ReadPackedUInt32 ();
-        if ((num & 1) != 0) {
-            this.health = reader.ReadSingle ();
+        uint dirtyBits = reader.ReadPackedUInt32 ();
+        if ((dirtyBits & 1u) != 0u) {
+            health = reader.ReadSingle ();
         }
     }
 }
