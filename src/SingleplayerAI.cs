@@ -289,17 +289,17 @@ public class SingleplayerAI : MonoBehaviour {
                                         // think ticks.
                                         if (delay > 0.5f) {
                                             if (target.GetComponent<PlayerMove>() != null) {
-                                                StartCoroutine(DealDamage(target, (5)));
+                                                StartCoroutine(DealDamage(target, 5));
                                                 print("ive shot him");
-                                                GameObject thing = (GameObject)Instantiate(antibody, transform.position + transform.forward, transform.rotation);
-                                                Destroy(thing.gameObject, 2f);
+                                                GameObject tempAnti = (GameObject)Instantiate(antibody, transform.position + transform.forward, transform.rotation);
+                                                Destroy(tempAnti, 2f);
                                             }
                                             if (target.GetComponent<SingleplayerAI>() != null) {
                                                 print("ive shot him");
                                                 target.GetComponent<SingleplayerAI>().health -= 5;
                                                 target.GetComponent<SingleplayerAI>().attacked(this.gameObject);
-                                                GameObject thing = (GameObject)Instantiate(antibody, transform.position + transform.forward, transform.rotation);
-                                                Destroy(thing.gameObject, 2f);
+                                                GameObject tempAnti = (GameObject)Instantiate(antibody, transform.position + transform.forward, transform.rotation);
+                                                Destroy(tempAnti, 2f);
                                             }
 
 
@@ -340,15 +340,15 @@ public class SingleplayerAI : MonoBehaviour {
 								if (enemyTag == "Pathogen") {
 									print ("im trying to heal it");
                                     closestObj.gameObject.GetComponent<SingleplayerObjective>().Shot(5f, true);
-                                    GameObject thing = (GameObject)Instantiate(antibody, transform.position + transform.forward, transform.rotation);
-                                    Destroy(thing.gameObject, 2f);
+                                    GameObject tempAnti = (GameObject)Instantiate(antibody, transform.position + transform.forward, transform.rotation);
+                                    Destroy(tempAnti, 2f);
                                     objectiveTime = 0f;
 								} else {
 
                                     print ("im trying to damage it");
                                     closestObj.gameObject.GetComponent<SingleplayerObjective>().Shot(5f, false);
-                                    GameObject thing = (GameObject)Instantiate(antibody, transform.position + transform.forward, transform.rotation);
-                                    Destroy(thing.gameObject, 2f);
+                                    GameObject tempAnti = (GameObject)Instantiate(antibody, transform.position + transform.forward, transform.rotation);
+                                    Destroy(tempAnti, 2f);
                                     objectiveTime = 0f;
 
                                 }
